@@ -168,7 +168,7 @@ namespace SongsOfConquest.Mods
         {
             _signal.OnReloadMod -= HandleReloadModSignal;
             _signal.OnModsStatusChanged -= HandleModsStatusChanged;
-            _adventureMapProvider.LocalDownloadedProvider = this;
+            _adventureMapProvider.LocalDownloadedProvider = null;
         }
 
         private void HandleModsStatusChanged(AllowedMods @new)
@@ -179,10 +179,11 @@ namespace SongsOfConquest.Mods
             _allowedMods = @new;
             switch (_allowedMods)
             {
-                // Disallowing mods clears the resolver but leaves _resolvedMods as it is.
+                // Disallowing mods clears the resolver and the list of activated mods.
                 case AllowedMods.None:
                     _allowedMods = AllowedMods.None;
                     _resolver.Clear();
+                    _resolvedMods.Clear();
                     break;
                 case AllowedMods.Activated:
                 case AllowedMods.All:

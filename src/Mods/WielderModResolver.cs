@@ -312,7 +312,7 @@ namespace SongsOfConquest.Mods
                 var portrait = _portrait;
                 if (string.IsNullOrEmpty(portrait))
                 {
-                    portrait = _portrait;
+                    portrait = _sprite;
                 }
 
                 return _manifest.TryGetLocalWielderInByName(portrait, out var localDef)

@@ -14,7 +14,7 @@ namespace SongsOfConquest.Mods.ExternalAuthentication
         private ILocalizationHandler _localizationHandler;
         
         /// <summary>
-        /// Never set true in this class, so the early return above it never fires as written.
+        /// Set on the first successful sign-in, so later calls resolve true at once.
         /// </summary>
         private bool _didPreviouslySucceed;
 
@@ -70,6 +70,7 @@ namespace SongsOfConquest.Mods.ExternalAuthentication
                                     acceptTermsOfUse: true,
                                     (profile) =>
                                     {
+                                        _didPreviouslySucceed = true;
                                         asyncToReturn.Complete(true);
                                     },
                                     (error) =>

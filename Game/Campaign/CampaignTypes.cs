@@ -1,0 +1,23 @@
+namespace SongsOfConquest.Common.Campaign
+{
+    public enum CampaignType
+    {
+        Mod,
+    }
+
+    public enum CampaignWielderTransferType
+    {
+        None,
+        Certain,
+    }
+
+    public enum CampaignArtifactTransferType
+    {
+        None,
+    }
+
+    public enum CampaignTroopTransferType
+    {
+        All,
+    }
+}

@@ -1,0 +1,8 @@
+namespace SongsOfConquest
+{
+    public enum ContentProfileType
+    {
+        SoC,
+        Full,
+    }
+}

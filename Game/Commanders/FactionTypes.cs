@@ -1,0 +1,9 @@
+namespace SongsOfConquest
+{
+    public enum FactionTypes
+    {
+        Arleon,
+        Corpses,
+        Sandmakers
+    }
+}

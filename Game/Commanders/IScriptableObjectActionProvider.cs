@@ -1,0 +1,6 @@
+namespace SongsOfConquest.Common.GameActions
+{
+    public interface IScriptableObjectActionProvider
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace SongsOfConquest.Client.View.Sprites
+{
+    public interface ISpriteLayer
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace SongsOfConquest.Common.Utilities
+{
+    public interface IManifestableObject
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace SongsOfConquest.Modding
+{
+    public enum AllowedMods
+    {
+        None,
+        NoGameplay,
+        Activated,
+        All,
+    }
+}

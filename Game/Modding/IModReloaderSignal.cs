@@ -1,0 +1,11 @@
+using System;
+
+namespace SongsOfConquest.Modding
+{
+    public interface IModReloaderSignal
+    {
+        event Action OnReloadMod;
+        event Action<AllowedMods> OnModsStatusChanged;
+        void SignalModReloaded();
+    }
+}

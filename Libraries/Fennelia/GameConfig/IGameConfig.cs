@@ -1,0 +1,8 @@
+namespace Fennelia.GameConfig
+{
+    public interface IGameConfig
+    {
+        void ApplyMod(string modName, string json);
+        void ClearMods();
+    }
+}

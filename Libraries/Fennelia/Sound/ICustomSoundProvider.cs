@@ -1,0 +1,8 @@
+namespace Fennelia.Sound
+{
+    public interface ICustomSoundProvider
+    {
+        void AddModAudio(string key, ICustomSoundLoader loader);
+        void ClearModAudio();
+    }
+}
