@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
-using System.Threading.Tasks;
 using Bitwave.Platform;
 using Cysharp.Threading.Tasks;
 using Fennelia.GameConfig;
@@ -89,20 +88,13 @@ namespace Host
             OnLoop(() => Container.ResolveAll<IDisposable>().ForEach(x => x.Dispose()));
         }
 
+        /// <summary>
+        /// Runs the action on the engine loop, which logs what it throws, and waits until the
+        /// work it started is done.
+        /// </summary>
         private void OnLoop(Action action)
         {
-            EngineLoop.Run(() =>
-            {
-                try
-                {
-                    action();
-                }
-                catch (Exception exception)
-                {
-                    Debug.LogException(exception);
-                }
-                return Task.CompletedTask;
-            }).Wait();
+            EngineLoop.Post(action);
             EngineLoop.WaitUntilIdle();
         }
 
