@@ -41,6 +41,8 @@ namespace Tests
             Assert.Equal(1500, wielder.Cost.CostEntries.Single().Amount);
             var prefab = await EngineLoop.Run(() => wielder.InstantiatePrefab().ToUniTask().AsTask());
             Assert.Equal("Brannoc", prefab.name);
+            Assert.NotNull(await EngineLoop.Run(() => wielder.LoadPortrait().ToUniTask().AsTask()));
+            Assert.NotNull(await EngineLoop.Run(() => wielder.LoadFullBodySketch().ToUniTask().AsTask()));
         }
 
         [Fact]

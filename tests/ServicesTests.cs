@@ -1,6 +1,11 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
+using Cysharp.Threading.Tasks;
+using Bitwave.Platform;
 using Fennelia.GameConfig;
 using Fennelia.Sound;
 using Fennelia.Utilities;
@@ -10,6 +15,7 @@ using SongsOfConquest.Adventure.Map;
 using SongsOfConquest.Common.Campaign;
 using SongsOfConquest.Common.Localization;
 using SongsOfConquest.Modding;
+using SongsOfConquest.Mods;
 using UnityEngine;
 using Xunit;
 
@@ -64,6 +70,7 @@ namespace Tests
 
         [Theory]
         [InlineData(AllowedMods.None, 0, "Downloaded maps: 0")]
+        [InlineData(AllowedMods.NoGameplay, 1, "Downloaded maps: 1")]
         [InlineData(AllowedMods.Activated, 0, "Downloaded maps: 1")]
         [InlineData(AllowedMods.All, 1, "Downloaded maps: 1")]
         public void StatusDecidesWhatResolvesAndWhetherDownloadedMapsAreListed(AllowedMods allowed, int campaigns, string maps)
@@ -82,6 +89,7 @@ namespace Tests
             Assert.Equal(campaigns, manifest.ModCampaigns.Count);
             Assert.Contains(maps, output);
             Assert.Equal(allowed == AllowedMods.Activated, output.Contains("Tales failed to resolve since AllowedMods is set to Activated"));
+            Assert.DoesNotContain("Exception", output);
         }
 
         [Fact]
@@ -101,6 +109,46 @@ namespace Tests
 
             Assert.Equal(1, campaigns);
             Assert.Single(output.Split('\n'), line => line == "Mods reloaded");
+        }
+
+        /// <summary>
+        /// Resolves a path a frame late, as the platform's asynchronous file system does.
+        /// </summary>
+        private class LateFileSystemManager : IFileSystemManager
+        {
+            public async UniTask<string> ResolvePath(FileSystemPath path, CancellationToken cancellationToken)
+            {
+                await Task.Yield();
+                cancellationToken.ThrowIfCancellationRequested();
+                return path.FullPath;
+            }
+        }
+
+        [Fact]
+        public void DisallowingModsCancelsAReloadStillRunning()
+        {
+            using var folder = new UserFolder().Write("Mods/Tales/campaign.json", Campaign);
+            IModFacade facade = null;
+            CampaignManifest manifest = null;
+
+            Run(folder, AllowedMods.None, session =>
+            {
+                facade = Resolve<IModFacade>(session);
+                manifest = (CampaignManifest)Resolve<ICampaignManifest>(session);
+                var resolver = Resolve<IModResolver>(session);
+                var campaignResolver = resolver.GetType().GetField("_campaignResolver", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(resolver);
+                campaignResolver.GetType().GetField("_fileSystemManager", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(campaignResolver, new LateFileSystemManager());
+                var signal = Resolve<ModReloaderSignal>(session);
+                EngineLoop.Post(() =>
+                {
+                    signal.RaiseModsStatusChanged(AllowedMods.All);
+                    signal.RaiseModsStatusChanged(AllowedMods.None);
+                });
+                EngineLoop.WaitUntilIdle();
+            });
+
+            Assert.Empty(facade.GetActivatedMods());
+            Assert.Empty(manifest.ModCampaigns);
         }
 
         [Fact]

@@ -179,16 +179,19 @@ namespace SongsOfConquest.Mods
             _allowedMods = @new;
             switch (_allowedMods)
             {
-                // Disallowing mods clears the resolver and the list of activated mods.
+                // Disallowing mods cancels a running reload and clears the resolver and the list
+                // of activated mods.
                 case AllowedMods.None:
                     _allowedMods = AllowedMods.None;
+                    _ctsOnReload?.Cancel();
                     _resolver.Clear();
                     _resolvedMods.Clear();
                     break;
+                case AllowedMods.NoGameplay:
                 case AllowedMods.Activated:
                 case AllowedMods.All:
-                    // A change between Activated and All also reloads, since the resolver takes
-                    // the status into account.
+                    // A change between NoGameplay, Activated and All also reloads, since the
+                    // resolver takes the status into account.
                     this.ReloadMods(false);
                     break;
                 default:

@@ -134,7 +134,7 @@ namespace SongsOfConquest.Mods
                         case "language": errors.AddRange(await _languageResolver.Resolve(mod, fileName, token, cancellationToken)); didResolve = true; break;
                     }
                 }
-                catch (Exception e)
+                catch (Exception e) when (!(e is OperationCanceledException))
                 {
                     errors.Add(new ModErrorMessage
                     {
@@ -163,8 +163,8 @@ namespace SongsOfConquest.Mods
 
         /// <summary>
         /// All allows every type and None allows none. NoGameplay allows only campaigns and map
-        /// generator layouts and blueprints; any other level allows nothing. modType must not be
-        /// null unless allowedMods is All or None.
+        /// generator layouts and blueprints; any other level allows nothing, and a null modType is
+        /// allowed only under All.
         /// </summary>
         private bool IsModTypeAllowed(string modType, AllowedMods allowedMods)
         {
@@ -174,7 +174,7 @@ namespace SongsOfConquest.Mods
                 return false;
             else
             {
-                switch (modType.ToLower())
+                switch (modType?.ToLower())
                 {
                     case "campaign":
                     case "random-map-generator-layout":

@@ -321,14 +321,15 @@ namespace SongsOfConquest.Mods
             }
 
             /// <summary>
-            /// An empty sketch falls back to the portrait reference.
+            /// An empty sketch falls back to the portrait reference, or to the sprite when that is
+            /// empty too, as the portrait does.
             /// </summary>
             public Async<Sprite> LoadSketch()
             {
                 var sketch = _sketch;
                 if (string.IsNullOrEmpty(sketch))
                 {
-                    sketch = _portrait;
+                    sketch = string.IsNullOrEmpty(_portrait) ? _sprite : _portrait;
                 }
 
                 return _manifest.TryGetLocalWielderInByName(sketch, out var localDef)
