@@ -100,7 +100,7 @@ namespace SongsOfConquest.Mods
                 new TroopReference((int)token["faction"].ToEnum(defaultFaction), token["unit"].TryGetValue(defaultUnit), token["size"].TryGetValue(defaultSize), token["upgrade"].ToEnum(defaultUpgrade));
         }
 
-        public static TroopReference[] ToSkillReferences(this JToken token, TroopReference[] defaultValue)
+        public static TroopReference[] ToTroopReferences(this JToken token, TroopReference[] defaultValue)
         {
             if (token == null || !token.HasValues) return defaultValue;
             

@@ -134,7 +134,7 @@ namespace SongsOfConquest.Mods
                 Skills = json["skills"].ToSkillReferences(definition.Skills),
                 BattleOnlySkills = json["skills"].ToSkillReferences(definition.BattleOnlySkills),
                 SkillPool = json["skillPool"].ToEnum(definition.SkillPool),
-                Units = json["units"].ToSkillReferences(definition.Units),
+                Units = json["units"].ToTroopReferences(definition.Units),
                 ActionProviders = definition.ActionProviders,
                 Cost = json["cost"].ToCost(definition.Cost),
                 Icon = definition.Icon,
