@@ -129,9 +129,9 @@ namespace SongsOfConquest.Mods
                         case "campaign": errors.AddRange(await _campaignResolver.Resolve(mod, fileName, token, cancellationToken)); didResolve = true; break;
                         // The map generator resolvers take the raw text rather than the parsed
                         // token.
-                        case "random-map-generator-layout": errors.AddRange(_randomMapGeneratorLayoutModResolver.Resolve(mod, fileName, jsonText)); didResolve = true; break;
-                        case "random-map-generator-blueprint": errors.AddRange(_randomMapGeneratorBlueprintModResolver.Resolve(mod, fileName, jsonText)); didResolve = true; break;
-                        case "language": errors.AddRange(await _languageResolver.Resolve(mod, fileName, token, cancellationToken)); didResolve = true; break;
+                        case RandomMapGeneratorLayoutModResolver.TypeName: errors.AddRange(_randomMapGeneratorLayoutModResolver.Resolve(mod, fileName, jsonText)); didResolve = true; break;
+                        case RandomMapGeneratorBlueprintModResolver.TypeName: errors.AddRange(_randomMapGeneratorBlueprintModResolver.Resolve(mod, fileName, jsonText)); didResolve = true; break;
+                        case ModLanguageResolver.TypeName: errors.AddRange(await _languageResolver.Resolve(mod, fileName, token, cancellationToken)); didResolve = true; break;
                     }
                 }
                 catch (Exception e) when (!(e is OperationCanceledException))
@@ -177,8 +177,8 @@ namespace SongsOfConquest.Mods
                 switch (modType?.ToLower())
                 {
                     case "campaign":
-                    case "random-map-generator-layout":
-                    case "random-map-generator-blueprint":
+                    case RandomMapGeneratorLayoutModResolver.TypeName:
+                    case RandomMapGeneratorBlueprintModResolver.TypeName:
                         if (allowedMods == AllowedMods.NoGameplay) return true;
                         break;
                 }
