@@ -346,8 +346,7 @@ namespace SongsOfConquest.Mods
                 }
 
                 // The sprite covers the whole texture, with its pivot at the center.
-                var sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(.5f, .5f));
-                return sprite;
+                return Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(.5f, .5f));
             }
 
             public Async<AudioClip> LoadAudio(CommanderCustomAudio type)
