@@ -157,7 +157,7 @@ namespace SongsOfConquest.Mods
             
             foreach (var bwMod in bwMods)
             {
-                using var pool2 = ListPool<FileSystemPath>.Get(out var levels);
+                using var levelsPool = ListPool<FileSystemPath>.Get(out var levels);
                 await _localLevelSerializer.List(bwMod.Path, levels, cancellationToken);
                 // Each entry pairs a level path with its mod's identifier and latest version.
                 results.AddRange(levels.Select(resultPath => (resultPath, bwMod.Identifier, bwMod.LatestVersion)));
@@ -182,7 +182,6 @@ namespace SongsOfConquest.Mods
                 // Disallowing mods cancels a running reload and clears the resolver and the list
                 // of activated mods.
                 case AllowedMods.None:
-                    _allowedMods = AllowedMods.None;
                     _ctsOnReload?.Cancel();
                     _resolver.Clear();
                     _resolvedMods.Clear();
