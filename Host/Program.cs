@@ -198,14 +198,14 @@ namespace Host
             var screen = new GameObject("ModBrowser");
             screen.SetActive(false);
             screen.AddComponent<FenneliaModIOTranslationManager>();
-            var text = screen.AddComponent<FenneliaModIOTextTranslation>();
-            SetField(text, "_key", "ModBrowser/Header");
-            SetField(text, "_text", screen.GetComponent<TextMeshProUGUI>());
-            var dropdown = screen.AddComponent<FenneliaModIODropdownTranslation>();
-            var options = screen.GetComponent<MultiTargetDropdown>();
-            options.options.Add(new TMP_Dropdown.OptionData { text = "SortPopular" });
-            options.options.Add(new TMP_Dropdown.OptionData { text = "SortNewest" });
-            SetField(dropdown, "_multiTargetDropdown", options);
+            var textTranslation = screen.AddComponent<FenneliaModIOTextTranslation>();
+            SetField(textTranslation, "_key", "ModBrowser/Header");
+            SetField(textTranslation, "_text", screen.GetComponent<TextMeshProUGUI>());
+            var dropdownTranslation = screen.AddComponent<FenneliaModIODropdownTranslation>();
+            var multiTargetDropdown = screen.GetComponent<MultiTargetDropdown>();
+            multiTargetDropdown.options.Add(new TMP_Dropdown.OptionData { text = "SortPopular" });
+            multiTargetDropdown.options.Add(new TMP_Dropdown.OptionData { text = "SortNewest" });
+            SetField(dropdownTranslation, "_multiTargetDropdown", multiTargetDropdown);
             return screen;
         }
 
